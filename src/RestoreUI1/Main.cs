@@ -1,6 +1,5 @@
 using FlaUI.Core;
 using FlaUI.Core.AutomationElements;
-using FlaUI.Core.Definitions;
 using FlaUI.UIA3;
 using System;
 using System.Collections.Generic;
