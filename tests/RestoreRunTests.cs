@@ -40,7 +40,7 @@ namespace RestoreUI.Main.Tests
         {
             var pending = Row("False", "A1");
 
-            var output = Run(InFlowWindow(BeforeBaseModifiedDate, false, pending, Row("True", "A2"), Row("False", "A3")), "A3");
+            var output = Run(InFlowWindow(Version(BeforeBaseModifiedDate.ToString()), false, pending, Row("True", "A2"), Row("False", "A3")), "A3");
 
             Assert.StartsWith("Processing 5", output);
             Assert.Contains("Successfully processed row: A1", output);
@@ -54,16 +54,25 @@ namespace RestoreUI.Main.Tests
         }
 
         [Fact]
-        public void RunRecordsFailedAndChangedRowsAndNeedsTheItemsGrid()
+        public void RunRevertsTheVersionBetweenBaseModifiedDateAndFirstRun()
         {
-            var output = Run(InFlowWindow(BetweenBaseModifiedDateAndFirstRun, false, Row("False", "A1")), "");
+            var version = Version(BetweenBaseModifiedDateAndFirstRun.ToString());
+
+            Run(InFlowWindow(version, true, Row("False", "A1")), "");
+
+            Assert.Equal(1, version.Cells.Last().Presses);
+            Assert.Equal(new[] { "A1" }, Lines("success_rows.txt"));
+            Assert.Equal(new[] { "A1" }, Lines("changed_status_rows.txt"));
+            Assert.Empty(Lines("failure_rows.txt"));
+        }
+
+        [Fact]
+        public void RunRecordsFailedRowsAndNeedsTheItemsGrid()
+        {
+            var output = Run(InFlowWindow(Version("no date"), false, Row("False", "A1")), "");
             Assert.Contains("No matching version found for rowKey A1", output);
             Assert.Equal(new[] { "A1" }, Lines("failure_rows.txt"));
             Assert.Empty(Lines("success_rows.txt"));
-
-            Run(InFlowWindow(BeforeBaseModifiedDate, true, Row("False", "A1")), "");
-            Assert.Equal(new[] { "A1" }, Lines("changed_status_rows.txt"));
-            Assert.Equal(new[] { "A1" }, Lines("success_rows.txt"));
 
             var window = new Window(new AutomationElement("inFlow Inventory", null, null, true, new AutomationElement("Items")));
             Assert.Contains("DataGridView not found.", Run(window, ""));
@@ -74,13 +83,18 @@ namespace RestoreUI.Main.Tests
             return new AutomationElement("Row", null, null, true, cells.Select(cell => new AutomationElement("Cell", null, cell)).ToArray());
         }
 
-        private static Window InFlowWindow(DateTime versionModified, bool saveEnabled, params AutomationElement[] itemRows)
+        private static DataGridViewRow Version(string modified)
+        {
+            return new DataGridViewRow(Row("1", "alexis", modified, "Revert"));
+        }
+
+        private static Window InFlowWindow(DataGridViewRow version, bool saveEnabled, params AutomationElement[] itemRows)
         {
             return new Window(new AutomationElement("inFlow Inventory", null, null, true,
                 new AutomationElement("DataGridView", null, null, true, itemRows),
                 new AutomationElement("Restore", "bttnProceed"),
                 new AutomationElement("Version"),
-                new AutomationElement("Versions", "ctrlDatagridview", null, true, Row("1", "alexis", versionModified.ToString(), "Revert")),
+                new AutomationElement("Versions", "ctrlDatagridview", null, true, version),
                 new AutomationElement("Save", null, null, saveEnabled),
                 new AutomationElement("Cancel", "bttnCancel")));
         }

@@ -243,7 +243,6 @@ namespace RestoreUI.Main
                     if (modifiedDateTime >= BaseModifiedDate)
                     {
                         Console.WriteLine("MDBMD");
-                        continue;
                     }
                     var status = versionRow.Cells[1].Value;
                     if (!status.ToLower().Contains("alexis"))
