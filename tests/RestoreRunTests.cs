@@ -32,6 +32,7 @@ namespace RestoreUI.Main.Tests
         public void Dispose()
         {
             _movexpress.Kill();
+            _movexpress.WaitForExit();
             Directory.Delete(_folder, true);
         }
 
