@@ -11,8 +11,6 @@ using System.Diagnostics;
 using System.Data.SqlClient;
 using inFlow.Deployment;
 
-using ProcessInfo = System.Diagnostics.Process; // Alias for clarity
-
 namespace RestoreUI.Main
 {
     class Program
@@ -84,13 +82,13 @@ namespace RestoreUI.Main
 
         static void ProcessAllProcesses()
         {
-            foreach (var proc in ProcessInfo.GetProcesses().Where(p => p.ProcessName.ToLower().Contains("movexpress")))
+            foreach (var proc in Process.GetProcesses().Where(p => p.ProcessName.ToLower().Contains("movexpress")))
             {
                 ProcessSingleProcess(proc);
             }
         }
 
-        static void ProcessSingleProcess(ProcessInfo proc)
+        static void ProcessSingleProcess(Process proc)
         {
             try
             {
