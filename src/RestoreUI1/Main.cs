@@ -168,8 +168,7 @@ namespace RestoreUI.Main
 
         static FlaUI.Core.AutomationElements.DataGridViewRow[] GetRows(Window mainWindow)
         {
-            var rows = mainWindow.FindFirstDescendant(cf => cf.ByName("DataGridView")).AsDataGridView().Rows;
-            return rows;
+            return mainWindow.FindFirstDescendant(cf => cf.ByName("DataGridView")).AsDataGridView().Rows;
         }
 
         static void ProcessRow(FlaUI.Core.AutomationElements.DataGridViewRow row, DataGridView dataGridView,Window mainWindow)
@@ -229,13 +228,13 @@ namespace RestoreUI.Main
                     if (modifiedDateTime <= BaseModifiedDate)
                     {
                         CancelVersion(mainWindow);
-                        Console.WriteLine($"I0MDBMD");
+                        Console.WriteLine("I0MDBMD");
                         return;
                     }
                     if (modifiedDateTime >= FirstRun)
                     {
                         CancelVersion(mainWindow);
-                        Console.WriteLine($"I0MDFR");
+                        Console.WriteLine("I0MDFR");
                         return;
                     }
                     if (modifiedDateTime >= BaseModifiedDate)
@@ -275,9 +274,9 @@ namespace RestoreUI.Main
         private static void CancelVersion(Window mainWindow)
         {
             var cancelButton = mainWindow.FindFirstDescendant(cf => cf.ByAutomationId("bttnCancel"))?.AsButton();
-            cancelButton?.AsButton().Focus();
+            cancelButton?.Focus();
  
-            cancelButton?.AsButton().Invoke();
+            cancelButton?.Invoke();
         }
 
 
